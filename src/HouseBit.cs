@@ -404,11 +404,12 @@ public class HouseBit : MonoBehaviour
 					totalTris += pointsInRing * 2;
 					totalMeshTriPoints += pointsInRing * 6;
 					totalVerts += pointsInRing * pointsInRing;
+					// The block roof then closes its ring with one cap face, as the flat roof does.
 					if (roofStyle == HouseUVs.roofStyle.block){
-						totalFaces += pointsInRing;
-						totalTris += pointsInRing * 2;
-						totalMeshTriPoints += pointsInRing * 6;
-						totalVerts += pointsInRing * pointsInRing;
+						totalFaces ++;
+						totalTris += 2;
+						totalMeshTriPoints += 6;
+						totalVerts += 4;
 					}
 				}
 			}

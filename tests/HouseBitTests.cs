@@ -103,6 +103,20 @@ public class HouseBitTests
         Assert.Equal(topVertices, string.Join(" ", top));
     }
 
+    [Theory]
+    [InlineData(HouseUVs.roofStyle.flat)]
+    [InlineData(HouseUVs.roofStyle.point)]
+    [InlineData(HouseUVs.roofStyle.horz)]
+    [InlineData(HouseUVs.roofStyle.vert)]
+    [InlineData(HouseUVs.roofStyle.block)]
+    public void Each_roof_style_fills_exactly_the_mesh_it_counts(HouseUVs.roofStyle style)
+    {
+        HouseBit house = NewHouse();
+        house.roofStyle = style;
+
+        AssertNoSpareVertices(house, Built(house));
+    }
+
     [Fact]
     public void SetSkin_reskins_every_face_into_its_atlas_row_and_rebuilds()
     {
