@@ -325,8 +325,10 @@ public class HouseBit : MonoBehaviour
         // exists.
         if ((lastMesh != null) && (!lastMesh.Equals(null)))
         {
-            // SendMessage with the default options logs an error when no component on this object
-            // has UnwrapMesh.
+            // The unwrapper is added first, so SendMessage always finds a receiver for UnwrapMesh.
+            if (GetComponent<HouseUnwrapper>() == null){
+                gameObject.AddComponent<HouseUnwrapper>();
+            }
             gameObject.SendMessage("UnwrapMesh", lastMesh);
         }
     }

@@ -193,4 +193,28 @@ public class HouseBitTests
         Assert.Equal("(-1.5,0,1)", Format(house.frontBottomLeft));
         Assert.Equal(-0.2f, mesh.vertices.Min(v => v.y), 4);
     }
+
+    [Fact]
+    public void A_rebuild_unwraps_each_face_into_its_own_lightmap_cell_unless_doLightmap_is_off()
+    {
+        Mesh mesh = Built(NewHouse());
+
+        Assert.Equal(mesh.vertices.Length, mesh.uv2.Length);
+        Assert.All(mesh.uv2, uv => { Assert.InRange(uv.x, 0f, 1f); Assert.InRange(uv.y, 0f, 1f); });
+        var cells = mesh.uv2.Chunk(4).Select(face => (left: face.Min(uv => uv.x), right: face.Max(uv => uv.x), bottom: face.Min(uv => uv.y), top: face.Max(uv => uv.y))).ToArray();
+        for (int a = 0; a < cells.Length; a++)
+        {
+            Assert.True(cells[a].right > cells[a].left && cells[a].top > cells[a].bottom, "face " + a + " has an empty cell");
+            for (int b = a + 1; b < cells.Length; b++)
+            {
+                bool overlap = cells[a].left < cells[b].right - 1e-5f && cells[b].left < cells[a].right - 1e-5f
+                    && cells[a].bottom < cells[b].top - 1e-5f && cells[b].bottom < cells[a].top - 1e-5f;
+                Assert.False(overlap, "faces " + a + " and " + b + " share lightmap space");
+            }
+        }
+
+        HouseBit unlit = NewHouse();
+        unlit.doLightmap = false;
+        Assert.Null(Built(unlit).uv2);
+    }
 }

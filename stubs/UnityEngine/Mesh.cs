@@ -6,6 +6,7 @@ namespace UnityEngine
         public Vector3[] vertices { get; set; }
         public int[] triangles { get; set; }
         public Vector2[] uv { get; set; }
+        public Vector2[] uv2 { get; set; }
 
         // Normals and bounds serve only Unity's renderer, which this stand-in does not have.
         public void RecalculateNormals()
