@@ -804,10 +804,10 @@ public class HouseBit : MonoBehaviour
 				
 				if ((inType == HouseUVs.subType.border_bottom))
 				{
-					currentUV = HouseUVs.setUV(currentUV, UVs, (int)bottomBorderSkin, bottomBorderType, bottomOffset, topOffset, leftOffset, rightOffset);
-					currentUV = HouseUVs.setUV(currentUV, UVs, (int)bottomBorderSkin, bottomBorderType, bottomOffset, topOffset, leftOffset, rightOffset);
-					currentUV = HouseUVs.setUV(currentUV, UVs, (int)bottomBorderSkin, bottomBorderType, bottomOffset, topOffset, leftOffset, rightOffset);
-					currentUV = HouseUVs.setUV(currentUV, UVs, (int)bottomBorderSkin, bottomBorderType, bottomOffset, topOffset, leftOffset, rightOffset);
+					currentUV = HouseUVs.setUV(currentUV, UVs, (int)bottomBorderSkin, bottomBorderType, 0, 0, 0, 0);
+					currentUV = HouseUVs.setUV(currentUV, UVs, (int)bottomBorderSkin, bottomBorderType, 0, 0, 0, 0);
+					currentUV = HouseUVs.setUV(currentUV, UVs, (int)bottomBorderSkin, bottomBorderType, 0, 0, 0, 0);
+					currentUV = HouseUVs.setUV(currentUV, UVs, (int)bottomBorderSkin, bottomBorderType, 0, 0, 0, 0);
 				}
 				
 				if ((inType == HouseUVs.subType.border_middle))

@@ -141,6 +141,12 @@ public class HouseBitTests
         // Cell: columns of 0.2 (five types), rows of 0.25 (four skins); side is column 3, TWO row 1.
         string corners = string.Join(" ", uvs.Skip(4).Select(uv => string.Format(CultureInfo.InvariantCulture, "({0:0.###},{1:0.###})", uv.x, uv.y)));
         Assert.Equal("(0.65,0.275) (0.65,0.45) (0.7,0.45) (0.7,0.275)", corners);
+
+        // The offsets crop the walls alone: the bottom border (after the 4-vertex cap) fills its whole cell.
+        HouseBit house = NewHouse();
+        house.bottomOffset = house.topOffset = house.leftOffset = house.rightOffset = 0.1f;
+        Mesh mesh = Built(house);
+        Assert.All(mesh.uv.Skip(4).Take(48), uv => { Assert.Contains(uv.x, new[] { 0.2f, 0.4f }); Assert.Contains(uv.y, new[] { 0f, 0.25f }); });
     }
 
     [Fact]
