@@ -843,21 +843,18 @@ public class HouseBit : MonoBehaviour
 	
 		private float centerX(Vector3 inVec1, Vector3 inVec2)
 		{
-			float result = (inVec1.x + inVec2.x) * 0.5f;
-			return result;
+			return (inVec1.x + inVec2.x) * 0.5f;
 		}
 	
 
 		private float centerY(Vector3 inVec1, Vector3 inVec2)
 		{
-			float result = (inVec1.y + inVec2.y) * 0.5f;
-			return result;
+			return (inVec1.y + inVec2.y) * 0.5f;
 		}
 		
 		private float centerZ(Vector3 inVec1, Vector3 inVec2)
 		{
-			float result = (inVec1.z + inVec2.z) * 0.5f;
-			return result;
+			return (inVec1.z + inVec2.z) * 0.5f;
 		}
         
         /// <summary>
