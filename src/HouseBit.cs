@@ -283,14 +283,14 @@ public class HouseBit : MonoBehaviour
 			{
 				// The tempTransform getter makes a new object when none exists, so this check
 				// always passes.
-				if ((tempTransform != null))
+				if (tempTransform != null)
 				{
 					DestroyImmediate(tempTransform.gameObject);
 				}
 			}
 			else
 			{
-				if ((tempTransform != null))
+				if (tempTransform != null)
 				{
 					DestroyImmediate(tempTransform.gameObject);
 				}
@@ -786,7 +786,7 @@ public class HouseBit : MonoBehaviour
 				currentTri = HouseUVs.setTri(vert13, currentTri, triPoints, true, HouseUVs.direction.left);
 				currentFace ++;
 				
-				if ((inType == HouseUVs.subType.generic_bottom))
+				if (inType == HouseUVs.subType.generic_bottom)
 				{
 					currentUV = HouseUVs.setUV(currentUV, UVs, (int)bottomBackSkin, bottomBackType, bottomOffset, topOffset, leftOffset, rightOffset);
 					currentUV = HouseUVs.setUV(currentUV, UVs, (int)bottomRightSkin, bottomRightType, bottomOffset, topOffset, leftOffset, rightOffset);
@@ -794,7 +794,7 @@ public class HouseBit : MonoBehaviour
 					currentUV = HouseUVs.setUV(currentUV, UVs, (int)bottomLeftSkin, bottomLeftType, bottomOffset, topOffset, leftOffset, rightOffset);
 				}
 				
-				if ((inType == HouseUVs.subType.generic_middle))
+				if (inType == HouseUVs.subType.generic_middle)
 				{
 					currentUV = HouseUVs.setUV(currentUV, UVs, (int)middleBackSkin, middleBackType, bottomOffset, topOffset, leftOffset, rightOffset);
 					currentUV = HouseUVs.setUV(currentUV, UVs, (int)middleRightSkin, middleRightType, bottomOffset, topOffset, leftOffset, rightOffset);
@@ -802,7 +802,7 @@ public class HouseBit : MonoBehaviour
 					currentUV = HouseUVs.setUV(currentUV, UVs, (int)middleLeftSkin, middleLeftType, bottomOffset, topOffset, leftOffset, rightOffset);
 				}
 				
-				if ((inType == HouseUVs.subType.border_bottom))
+				if (inType == HouseUVs.subType.border_bottom)
 				{
 					currentUV = HouseUVs.setUV(currentUV, UVs, (int)bottomBorderSkin, bottomBorderType, 0, 0, 0, 0);
 					currentUV = HouseUVs.setUV(currentUV, UVs, (int)bottomBorderSkin, bottomBorderType, 0, 0, 0, 0);
@@ -810,7 +810,7 @@ public class HouseBit : MonoBehaviour
 					currentUV = HouseUVs.setUV(currentUV, UVs, (int)bottomBorderSkin, bottomBorderType, 0, 0, 0, 0);
 				}
 				
-				if ((inType == HouseUVs.subType.border_middle))
+				if (inType == HouseUVs.subType.border_middle)
 				{
 					currentUV = HouseUVs.setUV(currentUV, UVs, (int)middleBorderSkin, middleBorderType, 0, 0, 0, 0);
 					currentUV = HouseUVs.setUV(currentUV, UVs, (int)middleBorderSkin, middleBorderType, 0, 0, 0, 0);
@@ -818,7 +818,7 @@ public class HouseBit : MonoBehaviour
 					currentUV = HouseUVs.setUV(currentUV, UVs, (int)middleBorderSkin, middleBorderType, 0, 0, 0, 0);
 				}
 				
-				if ((inType == HouseUVs.subType.border_top))
+				if (inType == HouseUVs.subType.border_top)
 				{
 					currentUV = HouseUVs.setUV(currentUV, UVs, (int)topBorderSkin, topBorderType, 0, 0, 0, 0);
 					currentUV = HouseUVs.setUV(currentUV, UVs, (int)topBorderSkin, topBorderType, 0, 0, 0, 0);
@@ -826,7 +826,7 @@ public class HouseBit : MonoBehaviour
 					currentUV = HouseUVs.setUV(currentUV, UVs, (int)topBorderSkin, topBorderType, 0, 0, 0, 0);
 				}
 				
-				if ((inType == HouseUVs.subType.generic_roof))
+				if (inType == HouseUVs.subType.generic_roof)
 				{
 					currentUV = HouseUVs.setUV(currentUV, UVs, (int)roofCapSkin, roofCapType, 0, 0, 0, 0);
 					currentUV = HouseUVs.setUV(currentUV, UVs, (int)roofCapSkin, roofCapType, 0, 0, 0, 0);
