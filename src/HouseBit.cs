@@ -487,7 +487,6 @@ public class HouseBit : MonoBehaviour
 			{					
 				bool hasBorder = hasMiddleBorders;
 				bool isTop = false;
-				bool isBottom = false;
 				
 				HouseUVs.subType mainType = HouseUVs.subType.generic_middle;
 				HouseUVs.subType borderType = HouseUVs.subType.border_middle;
@@ -502,7 +501,6 @@ public class HouseBit : MonoBehaviour
 				}
 				
 				if (i == 0){
-					isBottom = true;
 					mainType = HouseUVs.subType.generic_bottom;
 					borderType = HouseUVs.subType.border_middle;
 				}
